@@ -277,9 +277,10 @@ namespace PluginManager
         {
             get
             {
-                // The getter always rebuilds the path from the startup directory, so a value
-                // assigned through the setter is never returned.
-                _ConfigFilePath = Application.StartupPath + @"\Enhancement\PluginConfig.xml";
+                if (string.IsNullOrEmpty(_ConfigFilePath))
+                {
+                    _ConfigFilePath = Application.StartupPath + @"\Enhancement\PluginConfig.xml";
+                }
                 return _ConfigFilePath;
             }
             set
