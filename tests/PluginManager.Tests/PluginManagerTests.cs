@@ -23,7 +23,7 @@ namespace PluginManager.Tests
         public PluginManager Manager { get; private set; }
 
         private static readonly string SamplePluginFile = Path.Combine(
-            Path.GetDirectoryName(new Uri(typeof(PluginFolderFixture).Assembly.CodeBase).LocalPath), "Plugin", "SamplePlugin.dll");
+            Path.GetDirectoryName(new Uri(typeof(PluginFolderFixture).Assembly.CodeBase).LocalPath), "Enhancement", "SamplePlugin.dll");
 
         /// <summary>
         /// 在暫存資料夾放一份 SamplePlugin.dll 複本，並寫入含結構描述的設定檔，由設定值指向兩者。
@@ -172,7 +172,12 @@ namespace PluginManager.Tests
         [Fact]
         public void Job8_GetInstanceByReplaceModule()
         {
-            object obj = Manager.GetInstanceByReplaceModule("Host.FrmSystem", new Type[] { typeof(string) }, new object[] { "取代" });
+            object obj = Manager.GetInstanceByReplaceModule(typeof(Host.FrmSystem), Type.EmptyTypes, new object[0]);
+            using (Form form = Assert.IsAssignableFrom<Form>(obj))
+            {
+                Assert.Equal("SamplePlugin.FrmSampleReplace", form.GetType().FullName);
+            }
+            obj = Manager.GetInstanceByReplaceModule(typeof(Host.FrmSystem).FullName, new Type[] { typeof(string) }, new object[] { "取代" });
             using (Form form = Assert.IsAssignableFrom<Form>(obj))
             {
                 Assert.Equal("SamplePlugin.FrmSampleReplace", form.GetType().FullName);
