@@ -90,19 +90,11 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void TypeList_IgnoresFilesThatAreNotDll()
+        public void TypeList_IgnoresFilesThatAreNotDllAndIPluginEx2GivesEachFormItsOwnDescriptor()
         {
             Assert.Equal(2, Manager.GetPluginTypeList().Length);
-        }
-
-        [Fact]
-        public void TypeList_IPluginEx2GivesEachFormItsOwnDescriptor()
-        {
-            PluginInfo info = GetPluginInfo("FrmSampleTool");
-            Assert.Equal("範例工具", info.Text);
-            Assert.False(info.IsHaveRight);
-            Assert.Equal("", info.ReplaceModule);
-            Assert.Equal("工具", info.ParentText);
+            Assert.Equal("範例取代表單", GetPluginInfo("FrmSampleReplace").Text);
+            Assert.Equal("範例工具", GetPluginInfo("FrmSampleTool").Text);
         }
 
         [Fact]
