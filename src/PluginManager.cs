@@ -959,11 +959,10 @@ namespace PluginManager
         public object GetInstanceByReplaceModule(Type replaceType, Type[] parameterTypes, object[] parameterValues)
         {
             object obj = null;
-            PluginInfo[] infoList = GetPluginTypeList();
+            // GetPluginTypeList returns null when the folder was missing; no form replaces it then.
+            PluginInfo[] infoList = GetPluginTypeList() ?? new PluginInfo[0];
             foreach (PluginInfo info in infoList)
             {
-                // Throws NullReferenceException when GetPluginTypeList returned null because the
-                // folder was missing.
                 if (info.ReplaceModule.Equals(replaceType.FullName))
                 {
                     // GetConstructor returns null when no constructor matches parameterTypes, and
@@ -986,7 +985,7 @@ namespace PluginManager
         public object GetInstanceByReplaceModule(string FullName, Type[] parameterTypes, object[] parameterValues)
         {
             object obj = null;
-            PluginInfo[] infoList = GetPluginTypeList();
+            PluginInfo[] infoList = GetPluginTypeList() ?? new PluginInfo[0];
             foreach (PluginInfo info in infoList)
             {
                 if (info.ReplaceModule.Equals(FullName))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -175,6 +176,14 @@ namespace PluginManager.Tests
                 Assert.Equal("SamplePlugin.FrmSampleReplace", form.GetType().FullName);
                 Assert.Equal("取代", form.Text);
             }
+
+            // 清單尚未讀過時（如行程剛啟動），PluginPath 指向尚未建立的資料夾：沒有取代表單。
+            typeof(PluginManager).GetField("_PluginInfoList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            PluginManager missing = new PluginManager();
+            missing.PluginPath = Path.Combine(Path.GetTempPath(), "PluginManagerTests", Guid.NewGuid().ToString("N"));
+            Assert.Null(missing.GetInstanceByReplaceModule(typeof(Host.FrmSystem), Type.EmptyTypes, new object[0]));
+            Directory.Delete(missing.PluginPath);
+            Assert.Null(missing.GetInstanceByReplaceModule(typeof(Host.FrmSystem).FullName, Type.EmptyTypes, new object[0]));
         }
 
         [Fact]
