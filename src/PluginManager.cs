@@ -325,10 +325,8 @@ namespace PluginManager
                 return null;
             }
 
-            FileInfo[] ArrayFile = PluginFolder.GetFiles();
             PluginInfo[] ArrayPluginInfo = null;
             ArrayList ArrayResult = new ArrayList();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -398,7 +396,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
 
             ArrayPluginInfo = (PluginInfo[])ArrayResult.ToArray(typeof(PluginInfo));
@@ -513,8 +510,6 @@ namespace PluginManager
             // No cache and no folder check here: each call reloads the configuration and rescans
             // every DLL, and a missing folder makes GetFiles throw.
             DirectoryInfo PluginFolder = new DirectoryInfo(this.PluginPath);
-            FileInfo[] ArrayFile = PluginFolder.GetFiles();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -577,7 +572,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
             return obj;
         }
@@ -590,8 +584,6 @@ namespace PluginManager
         public object GetPluginFunction(string interfaceName, string mappingID)
         {
             DirectoryInfo PluginFolder = new DirectoryInfo(this.PluginPath);
-            FileInfo[] ArrayFile = PluginFolder.GetFiles();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -677,7 +669,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
             return obj;
         }
@@ -691,8 +682,6 @@ namespace PluginManager
         {
             // 取得Plugin內所有的DLL檔
             DirectoryInfo SourceFolder = new DirectoryInfo(this.PluginPath);
-            FileInfo[] SourceFiles = SourceFolder.GetFiles();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -753,7 +742,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
             return obj;
         }
@@ -766,14 +754,11 @@ namespace PluginManager
         {
             // 取得Plugin內所有的DLL檔
             DirectoryInfo SourceFolder = new DirectoryInfo(this.PluginPath);
-            FileInfo[] SourceFiles = SourceFolder.GetFiles();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
             DataTable DT = null;
-            bool found = File.Exists(ConfigFilePath);
-            if (found)
+            if (File.Exists(ConfigFilePath))
             {
                 DS.ReadXml(ConfigFilePath);
                 DT = DS.Tables[0];
@@ -849,7 +834,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
             return obj;
         }
@@ -864,8 +848,6 @@ namespace PluginManager
         {
             // 取得Plugin內所有的DLL檔
             DirectoryInfo SourceFolder = new DirectoryInfo(this.PluginPath);
-            FileInfo[] SourceFiles = SourceFolder.GetFiles();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -944,7 +926,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
             return obj;
         }
@@ -1032,7 +1013,6 @@ namespace PluginManager
             }
 
             ArrayList ArrayResult = new ArrayList();
-            int intFilesCount = 0;
 
             // 載入設定檔
             DataSet DS = new DataSet();
@@ -1110,7 +1090,6 @@ namespace PluginManager
                         }
                     }
                 }
-                intFilesCount++;
             }
 
             PluginOptionInfo[] ArrayPluginInfo = (PluginOptionInfo[])ArrayResult.ToArray(typeof(PluginOptionInfo));
