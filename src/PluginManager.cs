@@ -421,7 +421,7 @@ namespace PluginManager
                 {
                     // ExactBinding with null arguments needs a public parameterless constructor; a
                     // missing one throws MissingMethodException rather than returning null.
-                    IPluginEx gis = (IPluginEx)assem.CreateInstance(
+                    IPluginEx pluginEx = (IPluginEx)assem.CreateInstance(
                                                 AssemblyType.FullName,
                                                 false,
                                                 System.Reflection.BindingFlags.ExactBinding,
@@ -429,7 +429,7 @@ namespace PluginManager
                                                 null,
                                                 null,
                                                 null);
-                    if (gis == null)
+                    if (pluginEx == null)
                         continue;
 
                     // A descriptor that also implements IPluginEx2 is used only when MappingType
@@ -437,7 +437,7 @@ namespace PluginManager
                     // plugin types.
                     if (AssemblyType.GetInterface("IPluginEx2") != null)
                     {
-                        IPluginEx2 gis2 = (IPluginEx2)assem.CreateInstance(
+                        IPluginEx2 pluginEx2 = (IPluginEx2)assem.CreateInstance(
                                 AssemblyType.FullName,
                                 false,
                                 System.Reflection.BindingFlags.ExactBinding,
@@ -445,25 +445,25 @@ namespace PluginManager
                                 null,
                                 null,
                                 null);
-                        if (gis2 != null)
+                        if (pluginEx2 != null)
                         {
                             // A descriptor without IPluginEx2 applies to whichever plugin type
                             // reaches it first, so in a DLL with several IPlugin types they can
                             // all get the same text.
-                            if (!pluginInfo.ObjectType.Equals(gis2.MappingType()))
+                            if (!pluginInfo.ObjectType.Equals(pluginEx2.MappingType()))
                             {
                                 continue;
                             }
                         }
                     }
 
-                    pluginInfo.IsHaveRight = gis.IsHaveRight();
-                    pluginInfo.Text = gis.GetText();
-                    pluginInfo.ReplaceModule = gis.ReplaceModule();
+                    pluginInfo.IsHaveRight = pluginEx.IsHaveRight();
+                    pluginInfo.Text = pluginEx.GetText();
+                    pluginInfo.ReplaceModule = pluginEx.ReplaceModule();
 
                     if (AssemblyType.GetInterface("IPluginEx3") != null)
                     {
-                        IPluginEx3 gis3 = (IPluginEx3)assem.CreateInstance(
+                        IPluginEx3 pluginEx3 = (IPluginEx3)assem.CreateInstance(
                                 AssemblyType.FullName,
                                 false,
                                 System.Reflection.BindingFlags.ExactBinding,
@@ -471,14 +471,14 @@ namespace PluginManager
                                 null,
                                 null,
                                 null);
-                        if (gis3 != null)
+                        if (pluginEx3 != null)
                         {
-                            pluginInfo.ParentText = gis3.ParentNodeText();
+                            pluginInfo.ParentText = pluginEx3.ParentNodeText();
                         }
                     }
                     if (AssemblyType.GetInterface("IPluginExModuleID") != null)
                     {
-                        IPluginExModuleID gis4 = (IPluginExModuleID)assem.CreateInstance(
+                        IPluginExModuleID pluginExModuleID = (IPluginExModuleID)assem.CreateInstance(
                                 AssemblyType.FullName,
                                 false,
                                 System.Reflection.BindingFlags.ExactBinding,
@@ -486,11 +486,11 @@ namespace PluginManager
                                 null,
                                 null,
                                 null);
-                        if (gis4 != null)
+                        if (pluginExModuleID != null)
                         {
                             // The ID is stored with the Plugin_ prefix added, so "ABC" becomes
                             // "Plugin_ABC".
-                            pluginInfo.ModuleID = PluginManager.GetPluginModuleID(gis4.GetModuleID());
+                            pluginInfo.ModuleID = PluginManager.GetPluginModuleID(pluginExModuleID.GetModuleID());
                         }
                     }
                     // Only the first descriptor that passes the mapping check is used; later ones
@@ -631,8 +631,8 @@ namespace PluginManager
                             // The interface type is kept so MappingID can be read from it first,
                             // and from the concrete type only when the interface does not declare
                             // it.
-                            Type intface = AssemblyType.GetInterface(interfaceName);
-                            if (intface != null)
+                            Type interfaceType = AssemblyType.GetInterface(interfaceName);
+                            if (interfaceType != null)
                             {
                                 obj = AssemblyPlugin.CreateInstance(
                                         AssemblyType.FullName,
@@ -642,7 +642,7 @@ namespace PluginManager
                                         null,
                                         null,
                                         null);
-                                PropertyInfo IDInfo = intface.GetProperty("MappingID");
+                                PropertyInfo IDInfo = interfaceType.GetProperty("MappingID");
                                 if (IDInfo == null)
                                     IDInfo = obj.GetType().GetProperty("MappingID");
                                 if (IDInfo != null)
@@ -1065,7 +1065,7 @@ namespace PluginManager
                                 // descriptor returns null it stays in the list with empty strings,
                                 // index 0 and a null combo list.
                                 ArrayResult.Add(PluginOptionInfo);
-                                IPluginExOption gis = (IPluginExOption)AssemblyPlugin.CreateInstance(
+                                IPluginExOption pluginExOption = (IPluginExOption)AssemblyPlugin.CreateInstance(
                                                             AssemblyType.FullName,
                                                             false,
                                                             System.Reflection.BindingFlags.ExactBinding,
@@ -1073,18 +1073,18 @@ namespace PluginManager
                                                             null,
                                                             null,
                                                             null);
-                                if (gis != null)
+                                if (pluginExOption != null)
                                 {
-                                    PluginOptionInfo.OptionText = gis.GetOptionText();
-                                    PluginOptionInfo.OptionType = gis.GetOptionType();
-                                    PluginOptionInfo.OptionName = gis.GetOptionName();
-                                    PluginOptionInfo.OptionParent = gis.GetOptionParent();
-                                    PluginOptionInfo.OptionControlType = gis.GetControlType();
-                                    PluginOptionInfo.OptionDescription = gis.GetDescription();
+                                    PluginOptionInfo.OptionText = pluginExOption.GetOptionText();
+                                    PluginOptionInfo.OptionType = pluginExOption.GetOptionType();
+                                    PluginOptionInfo.OptionName = pluginExOption.GetOptionName();
+                                    PluginOptionInfo.OptionParent = pluginExOption.GetOptionParent();
+                                    PluginOptionInfo.OptionControlType = pluginExOption.GetControlType();
+                                    PluginOptionInfo.OptionDescription = pluginExOption.GetDescription();
                                     // DisplayIndex is copied as is; ordering by it is left to
                                     // whoever reads the list.
-                                    PluginOptionInfo.OptionDisplayIndex = gis.GetDisplayIndex();
-                                    PluginOptionInfo.OptionComboList = gis.GetComboList();
+                                    PluginOptionInfo.OptionDisplayIndex = pluginExOption.GetDisplayIndex();
+                                    PluginOptionInfo.OptionComboList = pluginExOption.GetComboList();
                                 }
                             }
                         }
@@ -1092,9 +1092,9 @@ namespace PluginManager
                 }
             }
 
-            PluginOptionInfo[] ArrayPluginInfo = (PluginOptionInfo[])ArrayResult.ToArray(typeof(PluginOptionInfo));
-            _PluginOptionInfoList = ArrayPluginInfo;
-            return ArrayPluginInfo;
+            PluginOptionInfo[] ArrayPluginOptionInfo = (PluginOptionInfo[])ArrayResult.ToArray(typeof(PluginOptionInfo));
+            _PluginOptionInfoList = ArrayPluginOptionInfo;
+            return ArrayPluginOptionInfo;
         }
 
     }
