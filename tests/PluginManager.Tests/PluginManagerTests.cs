@@ -66,7 +66,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job1_DefaultPathsAndSetConfigFileSwitchesDllOff()
+        public void DefaultPathsAndSetConfigFileSwitchesDllOff()
         {
             PluginManager defaults = new PluginManager();
             Assert.Equal(Application.StartupPath + @"\Enhancement", defaults.PluginPath);
@@ -79,7 +79,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job2_GetPluginTypeListReadsDescriptorAndKeepsList()
+        public void GetPluginTypeListReadsDescriptorAndKeepsList()
         {
             PluginInfo info = GetPluginInfo("FrmSampleReplace");
             Assert.Equal("範例取代表單", info.Text);
@@ -99,7 +99,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job3_GetPluginOptionList()
+        public void GetPluginOptionList()
         {
             PluginOptionInfo option = Assert.Single(Manager.GetPluginOptionList());
             Assert.Equal("範例選項", option.OptionText);
@@ -114,14 +114,14 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job4_GetPluginFunctionByInterfaceName()
+        public void GetPluginFunctionByInterfaceName()
         {
             IPluginExOption option = Assert.IsAssignableFrom<IPluginExOption>(Manager.GetPluginFunction("IPluginExOption"));
             Assert.Equal("SampleMode", option.GetOptionName());
         }
 
         [Fact]
-        public void Job5_GetPluginFunctionByMappingID()
+        public void GetPluginFunctionByMappingID()
         {
             IPluginCheckDataBySetting check = Assert.IsAssignableFrom<IPluginCheckDataBySetting>(
                 Manager.GetPluginFunction("IPluginCheckDataBySetting", " SYS001 "));
@@ -139,7 +139,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job6_GetBaseType()
+        public void GetBaseType()
         {
             using (Form form = Assert.IsAssignableFrom<Form>(Manager.GetBaseType("Form")))
             {
@@ -150,7 +150,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job7_GetInstanceWithArgumentsAndProperties()
+        public void GetInstanceWithArgumentsAndProperties()
         {
             Dictionary<string, object> properties = new Dictionary<string, object>();
             properties.Add("Name", "frmTool");
@@ -163,7 +163,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job8_GetInstanceByReplaceModule()
+        public void GetInstanceByReplaceModule()
         {
             object obj = Manager.GetInstanceByReplaceModule(typeof(Host.FrmSystem), Type.EmptyTypes, new object[0]);
             using (Form form = Assert.IsAssignableFrom<Form>(obj))
@@ -194,7 +194,7 @@ namespace PluginManager.Tests
         }
 
         [Fact]
-        public void Job9_GetPluginModuleIDAddsPrefix()
+        public void GetPluginModuleIDAddsPrefix()
         {
             Assert.Equal("Plugin_SampleTool", PluginManager.GetPluginModuleID("SampleTool"));
         }
